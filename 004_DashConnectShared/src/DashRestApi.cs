@@ -9,8 +9,8 @@ using System.Text;
 
 namespace DashConnectShared {
     public static class DashRestApi {
-        private static readonly string BASE_API_DOMAIN = "https://api.service.example";
-        private static readonly string BASE_WEBHOOK_DOMAIN = "https://webhook.service.example";
+        private static readonly string BASE_API_DOMAIN = Environment.GetEnvironmentVariable("DASH_API_DOMAIN") ?? "https://api.service.example";
+        private static readonly string BASE_WEBHOOK_DOMAIN = Environment.GetEnvironmentVariable("DASH_WEBHOOK_DOMAIN") ?? "https://webhook.service.example";
         private static readonly string AUTH_LOGIN_PATH = "/v1/auth/login";
         private static readonly string EXACT_KEYS_PATH_FORMAT = "/{0}/v1/auth/keys/exact";
         private static readonly string EXACT_FORMAT = "/{0}/v1/exact";

@@ -62,7 +62,7 @@ namespace DashConnect.Views
                 string error = null;
                 // The call runs off the UI thread and fills the captured error, which is read
                 // after the await.
-                var response = await Task.Run(() => DashRestApi.PutExactKey(selected.practiceId, _idToken, ref error));
+                var response = await Task.Run(() => DashRestApi.PutExactKey(selected.practiceId, _idToken, out error));
                 if (response == null)
                 {
                     statusBlock.Visibility = Visibility.Collapsed;

@@ -111,14 +111,14 @@ namespace DashConnect.Views
             string error = null;
             bool isConnected = false;
 
-            // The error is filled by ref inside the closure and read only after the await, back on
+            // The error is filled by out inside the closure and read only after the await, back on
             // the UI thread.
             await Task.Run(() =>
             {
                 isConnected = DashRestApi.CheckExactStatus(
                     _practiceID,
                     _apiKey,
-                    ref error);
+                    out error);
             });
 
             if (isConnected)

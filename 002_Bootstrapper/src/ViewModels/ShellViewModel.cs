@@ -1,5 +1,4 @@
 using Bootstrapper.Models;
-using Bootstrapper.Utilities;
 using Bootstrapper.ViewModels;
 using DashConnectShared;
 using System.Collections.Generic;

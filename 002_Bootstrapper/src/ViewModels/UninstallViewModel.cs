@@ -1,5 +1,4 @@
 using Bootstrapper.Models;
-using Bootstrapper.Utilities;
 using Bootstrapper.ViewModels.Util;
 using DashConnectShared;
 using System.ComponentModel;

@@ -115,9 +115,9 @@ namespace Bootstrapper.ViewModels
 
         private async Task VerifyAsync()
         {
-            // The status defaults to CannotConnectToDash. If reading the configuration or the
+            // The status defaults to Failed. If reading the configuration or the
             // check throws, the finally block still takes the sign-in path.
-            ConnectionStatus status = ConnectionStatus.CannotConnectToDash;
+            ConnectionStatus status = ConnectionStatus.Failed;
             try
             {
                 // All flags are reset so that a retry starts from a clean state.
@@ -152,7 +152,7 @@ namespace Bootstrapper.ViewModels
                     NextButtonText = "Retry";
                     _shellVm.SetPercentageComplete(15);
                 }
-                else if (status == ConnectionStatus.CannotConnectToDash)
+                else if (status == ConnectionStatus.Failed)
                 {
                     IsVerificationUnsuccessful = true;
                     NextButtonText = "Next";

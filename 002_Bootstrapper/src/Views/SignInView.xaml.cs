@@ -1,3 +1,5 @@
+using Bootstrapper.ViewModels;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Bootstrapper.Views
@@ -6,8 +8,19 @@ namespace Bootstrapper.Views
     {
         public SignInView()
         {
-            // Loads the paired XAML, which holds only an empty grid.
+            // Loads the paired XAML.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so each change is handed to the view-model here.
+        /// </summary>
+        private void txtPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is SignInViewModel viewModel)
+            {
+                viewModel.Password = txtPassword.Password;
+            }
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Bootstrapper.Views
     {
         public WelcomeView()
         {
-            // Loads the paired XAML, which holds only an empty grid.
+            // Loads the paired XAML.
             InitializeComponent();
         }
     }

@@ -58,7 +58,7 @@ namespace DashConnectService
         {
             if (!Directory.Exists(_exportFolderPath))
             {
-                _log.Warn(LogEventId.FileUploadsFolderDoesntExist, $"Exact report folder '{_exportFolderPath}' does not exist.");
+                _log.Warn(LogEventId.ReportFolderNotFound, $"Exact report folder '{_exportFolderPath}' does not exist.");
                 return false;
             }
 
@@ -79,7 +79,7 @@ namespace DashConnectService
                 }
                 else
                 {
-                    _log.Warn(LogEventId.FileUploadsFolderDoesntExist, $"Ignoring '{fileInfo.Name}'. Not created in the last 24 hours.");
+                    _log.Warn(LogEventId.ReportFolderNotFound, $"Ignoring '{fileInfo.Name}'. Not created in the last 24 hours.");
                 }
             }
 
@@ -96,12 +96,12 @@ namespace DashConnectService
                 // sent and every file is retried next cycle.
                 if (IsFileLocked(filePath))
                 {
-                    _log.Info(LogEventId.FileUploadsFolderDoesntExist, "At least one file is locked. Skipping upload cycle.");
+                    _log.Info(LogEventId.FileLocked, "At least one file is locked. Skipping upload cycle.");
                     return false;
                 }
             }
 
-            _log.Info(LogEventId.FileUploadsUploadStarting, $"Uploading {csvFiles.Count} CSV file(s) in one request.");
+            _log.Info(LogEventId.FileUpload, $"Uploading {csvFiles.Count} CSV file(s) in one request.");
 
             // Files are deleted only after the upload reports success. If a delete throws midway,
             // the exception reaches the caller. The remaining files stay on disk and are uploaded
@@ -115,7 +115,7 @@ namespace DashConnectService
                 return true;
             }
 
-            _log.Error(LogEventId.FileUploadsFileUploadFailed, $"Uploading {csvFiles.Count} CSV file(s) failed.");
+            _log.Error(LogEventId.FileUploadFailed, $"Uploading {csvFiles.Count} CSV file(s) failed.");
             return false;
         }
 

@@ -160,14 +160,14 @@ namespace DashConnectService
                   new EventLogger(eventLog),
                   new RemoteLogger(_practiceID, _apiKey)
                 });
-                _log.Info(LogEventId.ConfigurationLoadedSuccessfully, $"Registry Lookup - PracticeID=\"{_practiceID}\", APIKey=\"{_maskedApiKey}\", ExportFolder=\"{_exactReportFolderPath}\"");
+                _log.Info(LogEventId.RegistryLookup, $"Registry Lookup - PracticeID=\"{_practiceID}\", APIKey=\"{_maskedApiKey}\", ExportFolder=\"{_exactReportFolderPath}\"");
             }
             catch (Exception ex)
             {
                 if (useFallback) {
-                    _log.Error(LogEventId.ConfigurationLoadFailed, $"Registry Lookup - Failed to read from registry. Continuing with old values. Error: {ex.Message}");
+                    _log.Error(LogEventId.RegistryLookupFailed, $"Registry Lookup - Failed to read from registry. Continuing with old values. Error: {ex.Message}");
                 } else {
-                    _log.Error(LogEventId.ConfigurationLoadFailed, $"Initial registry load failed: {ex.Message}");
+                    _log.Error(LogEventId.RegistryLookupFailed, $"Initial registry load failed: {ex.Message}");
                 }
             }
         }
@@ -183,14 +183,14 @@ namespace DashConnectService
               // including null ones.
               var uploadService = new FileUploadService(_practiceID, _apiKey, _exactReportFolderPath);
               if (uploadService.UploadRecentCsvFiles()) {
-                _log.Info(LogEventId.FileUploadsUploadStarting, "File(s) Uploaded Successfully");
+                _log.Info(LogEventId.FileUpload, "File(s) Uploaded Successfully");
               }
             }
             catch (Exception ex)
             {
                 // Catching here keeps any upload failure inside this tick and logs it. The timer
                 // continues with the next cycle.
-                _log.Error(LogEventId.FileUploadsFileUploadFailed, $"Error during file upload process: {ex.Message}");
+                _log.Error(LogEventId.FileUploadFailed, $"Error during file upload process: {ex.Message}");
             }
         }
 

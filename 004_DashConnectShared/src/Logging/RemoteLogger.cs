@@ -1,7 +1,9 @@
+using System.Threading.Tasks;
+
 namespace DashConnectShared.Logging {
     /// <summary>
-    /// Accepts the practice id and key for remote logging; RemoteLog has an empty body, so all
-    /// three levels currently do nothing.
+    /// Sends every entry, whatever its level, to the Dash log endpoint with the practice id and
+    /// key; fire-and-forget, as MultiLogger.RemoteLog.
     /// </summary>
     public class RemoteLogger : ILogger {
         private string _practiceId;
@@ -25,6 +27,11 @@ namespace DashConnectShared.Logging {
         }
 
         private void RemoteLog(LogEventId eventId, string message) {
+            try {
+                Task.Run(() => {
+                    return DashRestApi.RemoteLog(_practiceId, _apiKey, message);
+                });
+            } catch {}
         }
     }
 }
