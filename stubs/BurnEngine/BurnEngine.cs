@@ -29,8 +29,13 @@ namespace BurnEngine
 
         public int GetVariableVersion(string wzVariable, out long pqwValue)
         {
-            pqwValue = wzVariable == "WixBundleVersion" ? Engine.VersionToLong(_bundleVersion) : 0;
-            return wzVariable == "WixBundleVersion" ? 0 : unchecked((int)0x80070490);
+            if (wzVariable != "WixBundleVersion")
+            {
+                pqwValue = 0;
+                return unchecked((int)0x80070490); // E_NOTFOUND
+            }
+            pqwValue = Engine.VersionToLong(_bundleVersion);
+            return 0;
         }
 
         public void Detect(IntPtr hwndParent) { Record("Detect"); }
