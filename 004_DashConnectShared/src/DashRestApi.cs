@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DashConnectShared {
     public static class DashRestApi {
@@ -223,10 +224,10 @@ namespace DashConnectShared {
 
         /// <summary>
         /// Order matters: backslashes are doubled first so the backslashes added for quotes are not
-        /// doubled again.
+        /// doubled again; control characters, such as newlines and tabs, become \u escapes.
         /// </summary>
         private static string EscapeForJson(string s) {
-            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            return Regex.Replace(s.Replace("\\", "\\\\").Replace("\"", "\\\""), @"[\x00-\x1f]", m => "\\u" + ((int)m.Value[0]).ToString("x4"));
         }
 
         private static RootLoginResponse DeserializeRootLogin(string json) {

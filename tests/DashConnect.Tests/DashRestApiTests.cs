@@ -98,8 +98,8 @@ namespace DashConnect.Tests
         public void RemoteLog_DeliversItsMessage()
         {
             string apiKey = _dash.Connect("bram@example.com", "bram-secret", "p-200");
-            Assert.True(DashRestApi.RemoteLog("p-200", apiKey, "a \"quoted\" message"));
-            Assert.Contains("a \"quoted\" message", File.ReadAllText(Path.Combine(_dash.Received, "p-200.log")));
+            Assert.True(DashRestApi.RemoteLog("p-200", apiKey, "a \"quoted\"\n\tmulti-line message"));
+            Assert.Contains("a \"quoted\"\n\tmulti-line message", File.ReadAllText(Path.Combine(_dash.Received, "p-200.log")));
         }
     }
 }

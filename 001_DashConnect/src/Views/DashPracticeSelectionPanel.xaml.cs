@@ -38,8 +38,8 @@ namespace DashConnect.Views
         }
 
         /// <summary>
-        /// Earlier messages are cleared first; after the await the code resumes on the UI thread,
-        /// so controls are updated directly.
+        /// Earlier messages are cleared first; Next and Back stay disabled while the key request
+        /// runs. After the await the code resumes on the UI thread, so controls are updated directly.
         /// </summary>
         private async void btnNext_Click(object sender, RoutedEventArgs e)
         {
@@ -57,6 +57,7 @@ namespace DashConnect.Views
                 return;
             }
 
+            btnNext.IsEnabled = btnBack.IsEnabled = false;
             try
             {
                 string error = null;
@@ -87,6 +88,10 @@ namespace DashConnect.Views
                 statusBlock.Visibility = Visibility.Collapsed;
                 txtErrorMessage.Text = "An unexpected error occurred. Please try again.";
                 txtErrorMessage.Visibility = Visibility.Visible;
+            }
+            finally
+            {
+                btnNext.IsEnabled = btnBack.IsEnabled = true;
             }
         }
 

@@ -111,10 +111,16 @@ namespace Bootstrapper.ViewModels
             // Local minimums come before the service is asked: an email of at least 5 characters
             // and a non-empty password. Shorter input disables the button and hides the status
             // without any call.
-            if (Email != null && Email.Length >= 5 && Password != null && Password.Length >= 1)
+            string email = Email, password = Password;
+            if (email != null && email.Length >= 5 && password != null && password.Length >= 1)
             {
-                bool valid = DashService.AreEmailAndPasswordValid(Email, Password);
-                SignInButtonEnabled = valid;
+                bool valid = DashService.AreEmailAndPasswordValid(email, password);
+                // A result for text that has changed since, or one that comes in during sign-in,
+                // is dropped.
+                if (email == Email && password == Password && !IsSigningIn)
+                {
+                    SignInButtonEnabled = valid;
+                }
             }
             else
             {

@@ -120,8 +120,9 @@ namespace Bootstrapper.ViewModels
             ConnectionStatus status = ConnectionStatus.Failed;
             try
             {
-                // All flags are reset so that a retry starts from a clean state.
+                // All flags are reset so that a retry starts from a clean state, with Next disabled.
                 IsVerifying = true;
+                NextButtonEnabled = false;
                 NoInternet = false;
                 IsVerificationUnsuccessful = false;
                 IsVerificationSuccessful = false; 

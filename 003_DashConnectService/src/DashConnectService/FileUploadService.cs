@@ -29,11 +29,11 @@ namespace DashConnectService
           // Initialize the custom EventLog
           try
           {
-              if (!EventLog.SourceExists("Dash API"))
+              if (!EventLog.SourceExists("Dash Connect"))
               {
                   // Requires administrator permissions to create the source and log.
                   // Make sure the service account running this has rights, e.g., by running it as an admin initially.
-                  EventLog.CreateEventSource("Dash API", "FenvoMex");
+                  EventLog.CreateEventSource("Dash Connect", "FenvoMex");
               }
           }
           catch (Exception)
@@ -79,7 +79,7 @@ namespace DashConnectService
                 }
                 else
                 {
-                    _log.Warn(LogEventId.ReportFolderNotFound, $"Ignoring '{fileInfo.Name}'. Not created in the last 24 hours.");
+                    _log.Warn(LogEventId.ReportFileIgnored, $"Ignoring '{fileInfo.Name}'. Not created in the last 24 hours.");
                 }
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Timers;
@@ -105,8 +106,8 @@ namespace DashConnectService
             LoadOrUpdateRegistryConfiguration(false);
 
             // Elapsed runs on a thread-pool thread and keeps firing every interval regardless of
-            // whether the previous tick finished. A tick slower than five minutes can therefore
-            // overlap the next one.
+            // whether the previous tick finished. OnTimer is synchronized, so a tick slower than
+            // five minutes makes the next one wait instead of overlapping it.
             _timer = new Timer
             {
                 Interval = FiveMinutesInMilliseconds // set to 5 minutes (300,000 ms)
@@ -172,6 +173,7 @@ namespace DashConnectService
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void OnTimer(object sender, ElapsedEventArgs args)
         {
             // Reloading before every upload makes registry changes take effect within one

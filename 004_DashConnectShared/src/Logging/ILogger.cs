@@ -15,6 +15,7 @@ namespace DashConnectShared.Logging {
 
         //Warning
         ReportFolderNotFound = 201, 
+        ReportFileIgnored = 202,
 
         //Exception
         RegistryLookupFailed = 301,
