@@ -15,14 +15,14 @@ namespace DashConnectShared {
         /// </summary>
         public static ConnectionStatus CheckConnectionStatus() {
             DashConfiguration config;
-            return CheckConnectionSatus(out config);
+            return CheckConnectionStatus(out config);
         }
 
         /// <summary>
         /// Returns Failed without any network call when the settings cannot be read; otherwise the
         /// result of the status request.
         /// </summary>
-        public static ConnectionStatus CheckConnectionSatus(out DashConfiguration config) {
+        public static ConnectionStatus CheckConnectionStatus(out DashConfiguration config) {
             config = RegistryManager.GetDashConfiguration();
             if (config == null) {
                 return ConnectionStatus.Failed;

@@ -27,7 +27,7 @@ namespace Bootstrapper.ViewModels
         private string _statusText;
         private bool _canShowStatus;
         private bool _signInButtonEnabled;
-        private bool _isSiginingIn;
+        private bool _isSigningIn;
 
 
         public SignInViewModel(ShellViewModel shellVm, Model model)
@@ -53,10 +53,10 @@ namespace Bootstrapper.ViewModels
         }
         public bool IsSigningIn
         {
-            get => _isSiginingIn;
+            get => _isSigningIn;
             set
             {
-                _isSiginingIn = value;
+                _isSigningIn = value;
                 OnPropertyChanged();
             }
         }
