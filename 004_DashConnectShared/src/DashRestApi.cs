@@ -14,7 +14,7 @@ namespace DashConnectShared {
         private static readonly string BASE_WEBHOOK_DOMAIN = Environment.GetEnvironmentVariable("DASH_WEBHOOK_DOMAIN") ?? "https://webhook.service.example";
         private static readonly string AUTH_LOGIN_PATH = "/v1/auth/login";
         private static readonly string EXACT_KEYS_PATH_FORMAT = "/{0}/v1/auth/keys/exact";
-        private static readonly string EXACT_FORMAT = "/{0}/v1/exact";
+        private static readonly string EXACT_PATH_FORMAT = "/{0}/v1/exact";
         private static readonly string EXACT_STATUS_PATH_FORMAT = "/{0}/v1/exact/status";
         private static readonly string EXACT_LOG_PATH_FORMAT = "/{0}/v1/exact/log";
 
@@ -22,12 +22,12 @@ namespace DashConnectShared {
         /// Connected on a success status, Failed on any other status, NoInternet on any exception,
         /// including a null settings object.
         /// </summary>
-        public static ConnectionStatus CheckConnectionStatus(DashConfiguration dashApiKey) {
+        public static ConnectionStatus CheckConnectionStatus(DashConfiguration config) {
             try {
                 using (HttpClient httpClient = new HttpClient()) {
-                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", dashApiKey.ApiKey);
+                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", config.ApiKey);
 
-                    string exactPath = string.Format(EXACT_STATUS_PATH_FORMAT, dashApiKey.PracticeId);
+                    string exactPath = string.Format(EXACT_STATUS_PATH_FORMAT, config.PracticeId);
                     string url = BASE_WEBHOOK_DOMAIN + exactPath;
 
                     // Forces TLS 1.2 process-wide before the request; this assignment replaces any
@@ -88,8 +88,8 @@ namespace DashConnectShared {
                 using (HttpClient httpClient = new HttpClient()) {
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", apiKey);
 
-                    string apiUploadPath = string.Format(EXACT_LOG_PATH_FORMAT, practiceId);
-                    string url = BASE_WEBHOOK_DOMAIN + apiUploadPath;
+                    string exactLogPath = string.Format(EXACT_LOG_PATH_FORMAT, practiceId);
+                    string url = BASE_WEBHOOK_DOMAIN + exactLogPath;
 
                     // Build a minimal JSON body with the message
                     StringContent minimalJson = new StringContent("{ \"message\": \"" + EscapeForJson(message) + "\" }", Encoding.UTF8, "application/json");
@@ -118,7 +118,7 @@ namespace DashConnectShared {
                 using (HttpClient httpClient = new HttpClient()) {
                     httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", apiKey);
 
-                    string apiUploadPath = string.Format(EXACT_FORMAT, practiceId);
+                    string apiUploadPath = string.Format(EXACT_PATH_FORMAT, practiceId);
                     string url = BASE_WEBHOOK_DOMAIN + apiUploadPath;
 
                     // Build a form with CSV files
