@@ -18,13 +18,10 @@ namespace DashConnectShared {
         /// </summary>
         public static DashConfiguration GetDashConfiguration() {
             try {
-                string practiceId = GetPracticeID();
-                string practiceName = GetPracticeName();
-                string apiKey = GetAPIKey();
                 return new DashConfiguration {
-                    PracticeId = practiceId,
-                    PracticeName = practiceName,
-                    ApiKey = apiKey
+                    PracticeId = GetPracticeID(),
+                    PracticeName = GetPracticeName(),
+                    ApiKey = GetAPIKey()
                 };
             }
             catch (Exception) {

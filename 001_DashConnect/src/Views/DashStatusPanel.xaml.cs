@@ -33,10 +33,10 @@ namespace DashConnect.Views
             InitializeStatusPanel();
             // The check runs once at construction and again on every show, so it can run more than
             // once.
-            this.IsVisibleChanged += DashSettingsMainPanel_IsVisibleChanged;
+            this.IsVisibleChanged += DashStatusPanel_IsVisibleChanged;
         }
 
-        private void DashSettingsMainPanel_IsVisibleChanged(
+        private void DashStatusPanel_IsVisibleChanged(
             object sender,
             DependencyPropertyChangedEventArgs e)
         {
@@ -193,8 +193,7 @@ namespace DashConnect.Views
             // If the icon fails to load it is hidden, but the status text still shows.
             try
             {
-                var bmp = new BitmapImage(new Uri(iconRelativePath, UriKind.Relative));
-                imgStatusIcon.Source = bmp;
+                imgStatusIcon.Source = new BitmapImage(new Uri(iconRelativePath, UriKind.Relative));
                 imgStatusIcon.Visibility = Visibility.Visible;
             }
             catch
