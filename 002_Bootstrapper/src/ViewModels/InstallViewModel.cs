@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Bootstrapper.Models;
 using Bootstrapper.ViewModels.Util;
 using DashConnectShared;
-using Button = System.Windows.Controls.Button;
 
 namespace Bootstrapper.ViewModels
 {

@@ -120,7 +120,7 @@ namespace DashConnectService
         }
 
         /// <summary>
-        /// Upload multiple CSV files as one single request to /reports.
+        /// Upload multiple CSV files as one single request to /{practiceId}/v1/exact.
         /// </summary>
         private bool UploadFilesAsSingleRequest(List<string> filePaths)
         {

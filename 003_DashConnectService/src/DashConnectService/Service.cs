@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using System.Timers;
 using DashConnectService;
 using DashConnectShared;
-using static System.Net.Mime.MediaTypeNames;
 using DashConnectShared.Logging;
 using System.Diagnostics;
 
